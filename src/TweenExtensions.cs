@@ -29,7 +29,7 @@ public static class TweenExtensions
     /// <summary>
     /// Fade a canvas group in or out.
     /// </summary>
-    public static void ShowSmooth(this CanvasGroup target, bool show, float duration, Action<bool> callback = null)
+    public static void ShowSmooth(this CanvasGroup target, bool show = true, float duration = 0.5f, Action<bool> whenDone = null)
     {
         float endValue = show ? 1 : 0;
 
@@ -73,7 +73,7 @@ public static class TweenExtensions
 
             // end of tween always hides if end value is 0
             target.gameObject.SetActive(show);
-            callback?.Invoke(show);
+            whenDone?.Invoke(show);
             return;
         }
 
@@ -96,7 +96,7 @@ public static class TweenExtensions
                     target.gameObject.SetActive(false);
                 }
 
-                callback?.Invoke(target.alpha == 1);
+                whenDone?.Invoke(target.alpha == 1);
             });
         }
     }
