@@ -172,8 +172,8 @@ public class Tile : MonoBehaviour
         }
         if (type == TileType.factory)
         {
-            // A burning factory becomes a wasteland tile that is already on fire; canHaveTree
-            // stays false.
+            // A burning factory becomes a wasteland tile that is already on fire, and can grow a
+            // tree again.
             ChangeToType(TileType.normal, -1, -1f, 1f);
         }
     }
@@ -219,6 +219,7 @@ public class Tile : MonoBehaviour
         if (type == TileType.normal)
         {
             name = "grass";
+            canHaveTree = true;
             tileSprite.sprite = TileStyles.Instance.treeSprites.Random();
             tileSprite.enabled = health >= 1;
         }

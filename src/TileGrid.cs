@@ -226,7 +226,7 @@ public class TileGrid : MonoBehaviour
     {
         var n = tile.index;
         // Index arithmetic does not respect rows, so n-1 and n+1 at row edges wrap to the
-        // neighbouring row; n + SizeX is listed twice and damaged double.
+        // neighbouring row.
         int[] indices = new[]
         {
             // left
@@ -244,7 +244,6 @@ public class TileGrid : MonoBehaviour
             n + SizeX,
             n + SizeX - 1,
             n + SizeX + 1,
-            n + SizeX,
         };
         foreach (var ind in indices)
         {
