@@ -331,7 +331,7 @@ public class JobTests
     }
 
     [Fact]
-    public void ShowSmoothFadesInAndOutAndDOWidthAndDOHeightResize()
+    public void ShowSmoothFadesInOutRetargetedOrAtOnceAndDOWidthAndDOHeightResize()
     {
         Play.Load("Title");
         var group = new GameObject("Group").AddComponent<CanvasGroup>();
@@ -341,15 +341,15 @@ public class JobTests
         group.ShowSmooth(true, 1, results.Add);
         Play.Run(0.5f);
         Assert.InRange(group.alpha, 0.4f, 0.6f);
-        Play.Run(0.6f);
-        group.ShowSmooth(false, 0, results.Add);
+        group.ShowSmooth(false);
+        Play.Run(1.1f);
         Assert.Equal((0f, false), (group.alpha, group.gameObject.activeSelf));
         group.ShowSmooth(whenDone: results.Add);
         Play.Run(0.6f);
-        group.ShowSmooth(false);
-        Play.Run(0.6f);
-        Assert.Equal(new[] { true, false, true }, results);
-        Assert.False(group.gameObject.activeSelf);
+        Assert.Equal(1, group.alpha);
+        group.ShowSmooth(false, 0, results.Add);
+        Assert.Equal((0f, false), (group.alpha, group.gameObject.activeSelf));
+        Assert.Equal(new[] { false, true, false }, results);
 
         var rect = new GameObject("Rect").AddComponent<RectTransform>();
         rect.DOWidth(100, 0.5f);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -79,22 +78,5 @@ public class RuleTests
         game.player.setSize(5);
         Play.Run(1 / 60f);
         Assert.True(storm.activeSelf);
-    }
-
-    [Fact]
-    public void ShowSmoothRetargetsARunningFade()
-    {
-        Play.Load("Title");
-        var group = new GameObject("Group").AddComponent<CanvasGroup>();
-        group.gameObject.SetActive(false);
-        group.alpha = 0;
-        var results = new List<bool>();
-        group.ShowSmooth(true, 1, results.Add);
-        Play.Run(0.3f);
-        Assert.InRange(group.alpha, 0.2f, 0.4f);
-        group.ShowSmooth(false, 1);
-        Play.Run(1.1f);
-        Assert.Equal((0f, false), (group.alpha, group.gameObject.activeSelf));
-        Assert.Equal(new[] { false }, results);
     }
 }
