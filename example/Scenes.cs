@@ -67,6 +67,8 @@ public static class Scenes
         cloud.AddComponent<Rigidbody2D>();
         cloud.AddComponent<SpriteRenderer>();
         var player = Set(cloud.AddComponent<PlayerInput>(), "heroSprites", Sprites("hero", 10), "rainSprites", Sprites("rain", 12));
+        // The push the cloud had at 60 frames a second, when the input was normalized.
+        player.controlSensitivity = 60;
         foreach (var part in new[] { "Rain", "Shadow", "Storm" })
         {
             Make(part, cloud).AddComponent<SpriteRenderer>();

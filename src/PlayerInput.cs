@@ -104,9 +104,9 @@ public class PlayerInput : MonoBehaviour
 
         if (GameController.Instance.inputEnabled)
         {
-            // The input vector is normalized, so each frame adds a unit impulse whatever the stick
-            // magnitude; sensitivity and deltaTime only matter when the vector is zero.
-            rb.velocity += new Vector2(controlSensitivity * Time.deltaTime * Input.GetAxis("Horizontal"), controlSensitivity * Time.deltaTime * Input.GetAxis("Vertical")).normalized;
+            // Acceleration is controlSensitivity units a second squared at full stick, whatever the
+            // frame rate.
+            rb.velocity += new Vector2(controlSensitivity * Time.deltaTime * Input.GetAxis("Horizontal"), controlSensitivity * Time.deltaTime * Input.GetAxis("Vertical"));
         }
 
         var camPos = gameCam.transform.position;

@@ -20,9 +20,8 @@ public class TileGrid : MonoBehaviour
 
     void Start()
     {
-        var lines = levelFile.text.Replace("\r", string.Empty).Split('\n');
-        // Width comes from the first line; shorter lines would go out of range, and a trailing
-        // newline adds an empty last row.
+        var lines = levelFile.text.Replace("\r", string.Empty).TrimEnd('\n').Split('\n');
+        // Width comes from the first line; shorter lines would go out of range.
         SizeX = lines[0].Length;
         SizeY = lines.Length;
 
@@ -225,8 +224,6 @@ public class TileGrid : MonoBehaviour
     public void DamageTilesAround(Tile tile)
     {
         var n = tile.index;
-        // Index arithmetic does not respect rows, so n-1 and n+1 at row edges wrap to the
-        // neighbouring row.
         int[] indices = new[]
         {
             // left
@@ -248,7 +245,9 @@ public class TileGrid : MonoBehaviour
         foreach (var ind in indices)
         {
             var t = GetTile(ind);
-            if (t == null) continue;
+            // Offsets that wrap past a row edge land more than two columns away on maps over four
+            // columns wide.
+            if (t == null || Mathf.Abs(ind % SizeX - n % SizeX) > 2) continue;
             t.Damage();
         }
     }

@@ -61,6 +61,11 @@ public class TileStyles : MonoBehaviour
 
     public int GetVariationCount(string name)
     {
+        if (variationCount == null)
+        {
+            LoadDict();
+        }
+
         return this.variationCount.GetSafe(name);
     }
 }

@@ -43,8 +43,8 @@ public static class TweenExtensions
             initialVal = 0;
         }
 
-        // already same value
-        if (initialVal == endValue)
+        // already same value, and no running fade will move it
+        if (initialVal == endValue && !DOTween.IsTweening(target))
         {
             return;
         }
@@ -82,8 +82,14 @@ public static class TweenExtensions
         if (tween != null)
         {
             // Retargets the running fade from its current value, so its OnComplete still decides
-            // visibility and reports the result.
+            // visibility and reports the result, to this caller too.
             tween.ChangeEndValue(endValue, true);
+            var earlierDone = tween.onComplete;
+            tween.OnComplete(() =>
+            {
+                earlierDone?.Invoke();
+                whenDone?.Invoke(target.alpha == 1);
+            });
         }
         else
         {

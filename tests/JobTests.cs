@@ -103,6 +103,11 @@ public class JobTests
         var stats = grid.GetTileStats();
         Assert.Equal((tiles[4].health == 1 ? 3 : 2) / 8f, stats.treesRatio);
         Assert.Equal((tiles[4].health == -1 ? 3 : 2) / 8f, stats.wastelandRatio);
+
+        Play.Load("Game", "12\n21\n");
+        Play.Run(0.05f);
+        grid = GameController.Instance.tileGrid;
+        Assert.Equal((2, 2), (grid.SizeX, grid.SizeY));
     }
 
     [Fact]
@@ -117,6 +122,14 @@ public class JobTests
         Assert.Equal(cloud.position.x, Camera.main.transform.position.x);
         Play.Run(1);
         Assert.InRange(cloud.velocity.magnitude, 0, 0.01f);
+        Engine.SetKey(KeyCode.RightArrow, true);
+        for (var i = 0; i < 30; i++)
+        {
+            Engine.Frame(1 / 30f);
+        }
+
+        Engine.SetKey(KeyCode.RightArrow, false);
+        Assert.Equal(game.player.controlSensitivity / game.player.brakeSensitivity, cloud.velocity.x, 1);
 
         game.player.cloudSize = 1;
         Engine.SetKey(KeyCode.RightArrow, true);
@@ -341,15 +354,19 @@ public class JobTests
         group.ShowSmooth(true, 1, results.Add);
         Play.Run(0.5f);
         Assert.InRange(group.alpha, 0.4f, 0.6f);
-        group.ShowSmooth(false);
+        group.ShowSmooth(false, 0.5f, results.Add);
         Play.Run(1.1f);
         Assert.Equal((0f, false), (group.alpha, group.gameObject.activeSelf));
         group.ShowSmooth(whenDone: results.Add);
         Play.Run(0.6f);
         Assert.Equal(1, group.alpha);
+        group.ShowSmooth(false);
+        group.ShowSmooth();
+        Play.Run(0.6f);
+        Assert.Equal((1f, true), (group.alpha, group.gameObject.activeSelf));
         group.ShowSmooth(false, 0, results.Add);
         Assert.Equal((0f, false), (group.alpha, group.gameObject.activeSelf));
-        Assert.Equal(new[] { false, true, false }, results);
+        Assert.Equal(new[] { false, false, true, false }, results);
 
         var rect = new GameObject("Rect").AddComponent<RectTransform>();
         rect.DOWidth(100, 0.5f);
@@ -390,6 +407,7 @@ public class JobTests
     public void TileStylesAreFoundByNameAndVariation()
     {
         Play.Load("Game");
+        Assert.Equal(2, TileStyles.Instance.GetVariationCount("grass"));
         Play.Run(0.05f);
         Assert.Equal(("grass", 1), (TileStyles.Instance.Styles["grass_1"].name, TileStyles.Instance.Styles["grass_1"].variation));
         Assert.Equal((2, 1, 0), (TileStyles.Instance.GetVariationCount("grass"), TileStyles.Instance.GetVariationCount("decoration"), TileStyles.Instance.GetVariationCount("factory")));

@@ -24,7 +24,7 @@ namespace DG.Tweening
         private float delay;
         private float elapsed;
         private bool started;
-        private Action onComplete;
+        public Action onComplete;
 
         internal Tweener(Func<float> getter, Action<float> setter, float endValue, float duration)
         {

@@ -101,6 +101,7 @@ namespace UnityEngine
         public static float Min(float a, float b) => Math.Min(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);
         public static float Floor(float f) => MathF.Floor(f);
+        public static int Abs(int value) => Math.Abs(value);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
     }
 
