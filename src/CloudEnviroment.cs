@@ -48,7 +48,7 @@ public class CloudEnviroment : MonoBehaviour
             cloudNum = cloudNum % 3;
 
             m_SpriteRenderer.sprite = cloudBigSprites[cloudNum];
-            cloudBigSize = 2.0f + (float)cloudNum * 1.0f;
+            cloudBigSize = 2.0f + cloudNum;
             cloudSize = 1;
 
             m_SpriteRenderer.sortingOrder = 5;

@@ -100,7 +100,7 @@ public class PlayerInput : MonoBehaviour
         // Drag runs every frame before input; with brakeSensitivity 8 at 60 fps velocity keeps
         // about 87% per frame. A frame longer than 1/8 s makes the factor negative and flips
         // direction.
-        rb.velocity *= new Vector2(1 - 1 * Time.deltaTime * brakeSensitivity, 1 - 1 * Time.deltaTime * brakeSensitivity);
+        rb.velocity *= new Vector2(1 - Time.deltaTime * brakeSensitivity, 1 - Time.deltaTime * brakeSensitivity);
 
         if (GameController.Instance.inputEnabled)
         {
@@ -112,9 +112,6 @@ public class PlayerInput : MonoBehaviour
         var camPos = gameCam.transform.position;
         camPos.x = rb.position.x;
         camPos.y = rb.position.y;
-
-        Vector2 worldPos = new Vector2(1f, 1f);
-        Vector2 screenPos = gameCam.ViewportToScreenPoint(worldPos);
 
         var viewportSizeY = gameCam.orthographicSize * 2;
         var viewportSizeX = viewportSizeY * Screen.width / Screen.height;

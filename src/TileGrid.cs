@@ -25,11 +25,9 @@ public class TileGrid : MonoBehaviour
         SizeX = lines[0].Length;
         SizeY = lines.Length;
 
-        var sizeX = Tile.width;
-        var sizeY = Tile.height;
         // Offsets centre the grid on the origin: 10 tiles wide gives 10*1.12/2-0.56 = 5.04.
-        offsetX = SizeX * sizeX * 0.5f - sizeX * 0.5f;
-        offsetY = SizeY * sizeY * 0.5f - sizeY * 0.5f;
+        offsetX = SizeX * Tile.width * 0.5f - Tile.width * 0.5f;
+        offsetY = SizeY * Tile.height * 0.5f - Tile.height * 0.5f;
 
         int defaultOrder = -1000;
 
@@ -39,7 +37,7 @@ public class TileGrid : MonoBehaviour
             for (var x = 0; x < SizeX; x++)
             {
                 var c = lines[y][x];
-                var tile = Instantiate(tilePrefab, new Vector3(-offsetX + sizeX * x, offsetY - sizeY * y, 0),
+                var tile = Instantiate(tilePrefab, new Vector3(-offsetX + Tile.width * x, offsetY - Tile.height * y, 0),
                     Quaternion.identity, transform);
                 if (c == '0')
                 {

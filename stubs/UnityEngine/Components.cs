@@ -13,11 +13,6 @@ namespace UnityEngine
         /// The first enabled camera in the scene.
         /// </summary>
         public static Camera main => Engine.Active<Camera>().Find(camera => camera.enabled);
-
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-        }
     }
 
     /// <summary>
