@@ -11,9 +11,9 @@ public class CloudsMaker : MonoBehaviour
         // to 8.
         float x = UnityEngine.Random.Range(-16, 16);
         float y = UnityEngine.Random.Range(-9, 9);
-        GameObject dummy = GameObject.Instantiate(cloudTemplate, new Vector3(x, y, 0), this.transform.rotation, this.transform);
-        dummy.GetComponent<CloudEnviroment>().setSize(1f);
-        dummy.GetComponent<CloudEnviroment>().setType(0);
+        GameObject cloud = GameObject.Instantiate(cloudTemplate, new Vector3(x, y, 0), this.transform.rotation, this.transform);
+        cloud.GetComponent<CloudEnviroment>().setSize(1f);
+        cloud.GetComponent<CloudEnviroment>().setType(0);
     }
 
     /// <summary>
@@ -21,10 +21,10 @@ public class CloudsMaker : MonoBehaviour
     /// </summary>
     public void NewStormy(float x, float y)
     {
-        GameObject dummy = GameObject.Instantiate(cloudTemplate, new Vector3(x, y, 0), this.transform.rotation, this.transform);
-        dummy.GetComponent<CloudEnviroment>().setSize(1f);
-        dummy.GetComponent<CloudEnviroment>().setType(0);
-        dummy.GetComponent<CloudEnviroment>().setStormy();
+        GameObject cloud = GameObject.Instantiate(cloudTemplate, new Vector3(x, y, 0), this.transform.rotation, this.transform);
+        cloud.GetComponent<CloudEnviroment>().setSize(1f);
+        cloud.GetComponent<CloudEnviroment>().setType(0);
+        cloud.GetComponent<CloudEnviroment>().setStormy();
 
     }
 
@@ -44,9 +44,9 @@ public class CloudsMaker : MonoBehaviour
                 y = UnityEngine.Random.Range(-9, 9);
                 v = new Vector2(x, y);
             } while (Vector2.Distance(deadzone, v) < 4.0f);
-            GameObject dummy = GameObject.Instantiate(cloudTemplate, new Vector3(x, y, 0), this.transform.rotation, this.transform);
-            dummy.GetComponent<CloudEnviroment>().setSize(1f);
-            dummy.GetComponent<CloudEnviroment>().setType(0);
+            GameObject cloud = GameObject.Instantiate(cloudTemplate, new Vector3(x, y, 0), this.transform.rotation, this.transform);
+            cloud.GetComponent<CloudEnviroment>().setSize(1f);
+            cloud.GetComponent<CloudEnviroment>().setType(0);
 
         }
 
@@ -63,11 +63,11 @@ public class CloudsMaker : MonoBehaviour
             y = UnityEngine.Random.Range(-13, 13);
             for (int j = 0; j < count; j++)
             {
-                GameObject dummy = GameObject.Instantiate(cloudTemplate, new Vector3(x, y, 0), this.transform.rotation, this.transform);
+                GameObject cloud = GameObject.Instantiate(cloudTemplate, new Vector3(x, y, 0), this.transform.rotation, this.transform);
                 // Each next cloud in a group shifts up to 2 units per axis from the previous one.
                 x += UnityEngine.Random.Range(-2.0f, 2.0f);
                 y += UnityEngine.Random.Range(-2.0f, 2.0f);
-                dummy.GetComponent<CloudEnviroment>().setType(1);
+                cloud.GetComponent<CloudEnviroment>().setType(1);
             };
         }
     }

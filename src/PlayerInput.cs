@@ -85,17 +85,17 @@ public class PlayerInput : MonoBehaviour
 
         // for animation
 
-        int ind = (int)(cloudSize * 3);
+        int spriteIndex = (int)(cloudSize * 3);
         // Sprite index is size*3-1 clamped to 0..9, so size 1 picks sprite 2 and size 3.4 or more
         // picks 9; heroSprites needs at least 10 entries.
-        ind--;
-        if (ind < 0) ind = 0;
-        if (ind > 9) ind = 9;
-        if (stormActive) ind = 9;
+        spriteIndex--;
+        if (spriteIndex < 0) spriteIndex = 0;
+        if (spriteIndex > 9) spriteIndex = 9;
+        if (stormActive) spriteIndex = 9;
 
         storm.SetActive(stormActive);
 
-        m_SpriteRenderer.sprite = heroSprites[ind];
+        m_SpriteRenderer.sprite = heroSprites[spriteIndex];
 
         // Drag runs every frame before input; with brakeSensitivity 8 at 60 fps velocity keeps
         // about 87% per frame. A frame longer than 1/8 s makes the factor negative and flips
@@ -189,22 +189,22 @@ public class PlayerInput : MonoBehaviour
 
             // Rain width step from cloud size clamped to 0..2; it picks one of three 4-frame rain
             // animations, so rainSprites needs 12 entries.
-            int ind2 = (int)cloudSize;
+            int rainWidth = (int)cloudSize;
 
-            ind2--;
-            if (ind2 < 0) ind2 = 0;
-            if (ind2 > 2) ind2 = 2;
+            rainWidth--;
+            if (rainWidth < 0) rainWidth = 0;
+            if (rainWidth > 2) rainWidth = 2;
 
             // Animation advances 25 frames per second, cycling through 4 phases.
             rainPhase += Time.deltaTime * 25;
             if (rainPhase >= 4)
                 rainPhase -= 4;
 
-            m_SpriteRendererRain.sprite = rainSprites[ind2 * 4 + (int)rainPhase];
+            m_SpriteRendererRain.sprite = rainSprites[rainWidth * 4 + (int)rainPhase];
 
-            // Rains on ind2+2 tiles in a row, offset from the cloud to sit under the drawn rain: 2
+            // Rains on rainWidth+2 tiles in a row, offset from the cloud to sit under the drawn rain: 2
             // tiles at size below 2, up to 4 at size 3 or more.
-            for (var i = 0; i <= ind2 + 1; ++i)
+            for (var i = 0; i <= rainWidth + 1; ++i)
             {
                 Tile rainTile = GameController.Instance.tileGrid.GetTileOnWorldPos(rb.position + new Vector2(-2 + i, -3.5f));
                 if (rainTile != null)
