@@ -5,9 +5,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job of shared/JOBS.md, in its order.
+/// What each part of the game does, played through the host's scenes.
 /// </summary>
-public class JobTests
+public class GameTests
 {
     [Fact]
     public void AnyKeyOnTheTitleLoadsTheGameOnceBehindAFadingOverlay()
