@@ -202,8 +202,8 @@ public class PlayerInput : MonoBehaviour
 
             m_SpriteRendererRain.sprite = rainSprites[rainWidth * 4 + (int)rainPhase];
 
-            // Rains on rainWidth+2 tiles in a row, offset from the cloud to sit under the drawn rain: 2
-            // tiles at size below 2, up to 4 at size 3 or more.
+            // Rains on rainWidth+2 tiles in a row, offset from the cloud to sit under the drawn
+            // rain: 2 tiles at size below 2, up to 4 at size 3 or more.
             for (var i = 0; i <= rainWidth + 1; ++i)
             {
                 Tile rainTile = GameController.Instance.tileGrid.GetTileOnWorldPos(rb.position + new Vector2(-2 + i, -3.5f));
